@@ -87,8 +87,8 @@ namespace BepInEx.Configuration
             {
                 var text = line.Trim();
                 if (text.StartsWith('[') && text.EndsWith(']')) section = text[1..^1];
-                else if (!text.StartsWith('#') && text.Contains('='))
-                    saved[(section, text[..text.IndexOf('=')].Trim())] = text[(text.IndexOf('=') + 1)..].Trim();
+                else if (!text.StartsWith('#') && text.Split('=', 2) is [var key, var value])
+                    saved[(section, key.Trim())] = value.Trim();
             }
         }
 
