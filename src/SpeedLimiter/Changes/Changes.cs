@@ -34,11 +34,9 @@ namespace SpeedLimiter.Changes
         {
             var configEntry = cfg.Bind(section, key, defaultValue, description);
 
-            var configEntrySOTE = (ConfigEntry<bool>)configEntry;
             var checkBoxConfig = new CheckBoxConfig();
             checkBoxConfig.restartRequired = restart;
-            var cboption = (new CheckBoxOption(configEntrySOTE, checkBoxConfig));
-            ModSettingsManager.AddOption(cboption);
+            ModSettingsManager.AddOption(new CheckBoxOption(configEntry, checkBoxConfig));
             return configEntry;
         }
 
@@ -50,12 +48,10 @@ namespace SpeedLimiter.Changes
         {
             var configEntry = cfg.Bind(section, key, defaultValue, description);
 
-            var configEntrySOTE = (ConfigEntry<float>)configEntry;
             var sliderConfig = new SliderConfig() { min = minValue, max = maxValue };
             sliderConfig.restartRequired = restart;
             sliderConfig.FormatString = percent ? "{0:0}%" : "{0}";
-            var sliderOption = (new SliderOption(configEntrySOTE, sliderConfig));
-            ModSettingsManager.AddOption(sliderOption);
+            ModSettingsManager.AddOption(new SliderOption(configEntry, sliderConfig));
             return configEntry;
         }
     }
