@@ -13,11 +13,11 @@ namespace SpeedLimiter
             // Log must be initialised first, because every Log method dereferences the stored
             // source and later setup may log.
             Log.Init(Logger);
-            Changes.Main meh = new Changes.Main();
+            Changes.Main main = new Changes.Main();
             // Config entries are bound here before Initialize hooks stats, since the hooks read
             // these entries on every recalculation.
             Changes.Config.SetupConfig(this.Config);
-            meh.Initialize();
+            main.Initialize();
         }
     }
 }

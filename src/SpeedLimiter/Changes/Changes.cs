@@ -87,7 +87,7 @@ namespace SpeedLimiter.Changes
         {
             ILCursor c = new ILCursor(il);
 
-            int loc1 = -1; int loc2_1 = -1;
+            int multiplierLoc = -1; int divisorLoc = -1;
             // Anchors on the base-plus-level move speed expression so that the next match lands in
             // the movement code.
             if (c.TryGotoNext(MoveType.After,
@@ -97,20 +97,20 @@ namespace SpeedLimiter.Changes
                 ))
             {
                 // Matches a load, a division by a second local and a multiplication, capturing the
-                // two divided locals; only loc1 is altered.
+                // two divided locals; only multiplierLoc is altered.
                 if (c.TryGotoNext(MoveType.After,
                      x => x.MatchLdloc(out _),
-                     x => x.MatchLdloc(out loc1),
-                     x => x.MatchLdloc(out loc2_1),
+                     x => x.MatchLdloc(out multiplierLoc),
+                     x => x.MatchLdloc(out divisorLoc),
                      x => x.MatchDiv(),
                      x => x.MatchMul()
                     ))
                 {
-                    // Steps back over the five matched instructions so the clamp runs before loc1
+                    // Steps back over the five matched instructions so the clamp runs before multiplierLoc
                     // is read.
                     c.Index -= 5;
 
-                    c.Emit(OpCodes.Ldloc, loc1);
+                    c.Emit(OpCodes.Ldloc, multiplierLoc);
                     // Caps the multiplier: with a limit of 2, a multiplier of 3 becomes 2 and 1.5
                     // is left as is.
                     c.EmitDelegate<Func<float, float>>((multiplier) => // calc movementspeedulimit value
@@ -132,7 +132,7 @@ namespace SpeedLimiter.Changes
                     });
                     // Writes the clamped value back so the following division and multiplication
                     // use it.
-                    c.Emit(OpCodes.Stloc, loc1);
+                    c.Emit(OpCodes.Stloc, multiplierLoc);
                 }
                 else { Log.Error(il.Method.Name + " Hook 1.2 failed!"); }
             }
