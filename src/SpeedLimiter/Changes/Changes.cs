@@ -92,7 +92,7 @@ namespace SpeedLimiter.Changes
             // the movement code.
             if (c.TryGotoNext(MoveType.After,
                  x => x.MatchLdfld(typeof(RoR2.CharacterBody), "baseMoveSpeed"),
-                 x => x.MatchLdarg(0x0),
+                 x => x.MatchLdarg(0),
                  x => x.MatchLdfld(typeof(RoR2.CharacterBody), "levelMoveSpeed")
                 ))
             {
