@@ -38,7 +38,11 @@ namespace On.RoR2
 
         private static bool Prefix(global::RoR2.CharacterBody __instance)
         {
-            if (inOrig) return !(inOrig = false);
+            if (inOrig)
+            {
+                inOrig = false;
+                return true;
+            }
             orig_RecalculateStats orig = self => { inOrig = true; self.RecalculateStats(); };
             foreach (hook_RecalculateStats hook in RecalculateStats?.GetInvocationList() ?? [])
             {
